@@ -11,17 +11,17 @@ namespace alnoNia.SBR2Client
         public const string OZEDI_USERNAME = @"api@payroll-client.example";
         public const string OZEDI_PASSWORD = @"<OZEDI_PASSWORD>";
         
-        public const string OZEDI_AUTHENTICATE = @"https://dashboard-api.ozedi.com.au/api/authenticate";
+        public static readonly string OZEDI_AUTHENTICATE = Properties.Settings.Default.OzEDIHost + @"/api/authenticate";
         
-        public const string OZEDI_UPLOAD = @"https://dashboard-api.ozedi.com.au/api/message";
+        public static readonly string OZEDI_UPLOAD = Properties.Settings.Default.OzEDIHost + @"/api/message";
 
         // https://dashboard-api.ozedi.com.au/api/message/status/client/message_id
-        public const string OZEDI_STATUS = @"https://dashboard-api.ozedi.com.au/api/message/status";
+        public static readonly string OZEDI_STATUS = Properties.Settings.Default.OzEDIHost + @"/api/message/status";
 
-        public const string OZEDI_RESPONSE = @"https://dashboard-api.ozedi.com.au/api/message";
+        public static readonly string OZEDI_RESPONSE = Properties.Settings.Default.OzEDIHost + @"/api/message";
 
         // https://dashboard-api.ozedi.com.au/api/message/payload/client/message_id
-        public const string OZEDI_DOWNLOAD = @"https://dashboard-api.ozedi.com.au/api/message/payload";
+        public static readonly string OZEDI_DOWNLOAD = Properties.Settings.Default.OzEDIHost + @"/api/message/payload";
 
         public const string OZEDI_STP_MESSAGE_SUBMIT = "Submit.003.00";
         public const string OZEDI_STP_MESSAGE_UPDATE = "Update.003.00";

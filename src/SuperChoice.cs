@@ -1,6 +1,6 @@
 using System;
 
-using Common;
+using static alnoNia.SBR2Client.Common;
 using RestSharp;
 
 namespace alnoNia.SBR2Client
@@ -8,12 +8,12 @@ namespace alnoNia.SBR2Client
     public class SuperChoice
     {
         public const string SUPERCHOICE_TEST = "";
-        public const string SUPERCHOICE_AUTHENTICATE = "https://stp.superchoice.com.au/v1/xml/authenticateCredential";
-        public const string SUPERCHOICE_PAYEVENT_UPLOAD = "https://stp.superchoice.com.au/v1/xml/payrollReporting";
-        public const string SUPERCHOICE_UPDATE_UPLOAD = "https://stp.superchoice.com.au/v1/xml/payrollReportingUpdate";
-        public const string SUPERCHOICE_PAYEVENT_VALIDATE = "https://stp.superchoice.com.au/v1/xml/payrollReportingPreSubmission";
-        public const string SUPERCHOICE_UPDATE_VALIDATE = "https://stp.superchoice.com.au/v1/xml/payrollReportingUpdatePreSubmission";
-        public const string SUPERCHOICE_RESPONSE = "https://stp.superchoice.com.au/v1/xml/payrollReportingResult";
+        public static readonly string SUPERCHOICE_AUTHENTICATE = Properties.Settings.Default.SuperChoiceHost + "/v1/xml/authenticateCredential";
+        public static readonly string SUPERCHOICE_PAYEVENT_UPLOAD = Properties.Settings.Default.SuperChoiceHost + "/v1/xml/payrollReporting";
+        public static readonly string SUPERCHOICE_UPDATE_UPLOAD = Properties.Settings.Default.SuperChoiceHost + "/v1/xml/payrollReportingUpdate";
+        public static readonly string SUPERCHOICE_PAYEVENT_VALIDATE = Properties.Settings.Default.SuperChoiceHost + "/v1/xml/payrollReportingPreSubmission";
+        public static readonly string SUPERCHOICE_UPDATE_VALIDATE = Properties.Settings.Default.SuperChoiceHost + "/v1/xml/payrollReportingUpdatePreSubmission";
+        public static readonly string SUPERCHOICE_RESPONSE = Properties.Settings.Default.SuperChoiceHost + "/v1/xml/payrollReportingResult";
 
         public const string SUPERCHOICE_CLIENT_ID = "YOUR_CLIENT_ID";
         public const string SUPERCHOICE_PRODUCT_ID = "YOUR_PRODUCT_ID";

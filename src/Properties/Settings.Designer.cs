@@ -14,5 +14,25 @@ namespace alnoNia.SBR2Client.Properties
                 return defaultInstance;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://dashboard-api.ozedi.com.au")]
+        public string OzEDIHost
+        {
+            get
+            {
+                return ((string)(this["OzEDIHost"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://stp.superchoice.com.au")]
+        public string SuperChoiceHost
+        {
+            get
+            {
+                return ((string)(this["SuperChoiceHost"]));
+            }
+        }
     }
 }

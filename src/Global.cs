@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Common;
+using static alnoNia.SBR2Client.Common;
 using alnoNia.SBR2Client.Properties;
 
 namespace alnoNia.SBR2Client
