@@ -52,14 +52,11 @@ namespace SBR2Client.Tests
                 File.WriteAllText(Path.Combine(SBR2, "Client.xml"), "<Client>" + ClientXml + "</Client>");
         }
 
-        // An incoming entry as the payroll program queues it, with its payload where one is given.
+        // An incoming entry as the payroll program queues it, with its payload.
         public string Entry(string Channel, string FilePath, string Payload, string Extra = "")
         {
-            if (Payload != null)
-            {
-                Directory.CreateDirectory(Path.Combine(SBR2, "Send", FilePath));
-                File.WriteAllText(Path.Combine(SBR2, "Send", FilePath, "Payload.dat"), Payload);
-            }
+            Directory.CreateDirectory(Path.Combine(SBR2, "Send", FilePath));
+            File.WriteAllText(Path.Combine(SBR2, "Send", FilePath, "Payload.dat"), Payload);
             return "<STP><Channel>" + Channel + "</Channel>" + Extra + "<FilePath>" + FilePath + "</FilePath><Created /><Processed /><Cancelled /><TradingName>Trader " + FilePath +
                 "</TradingName><Description>Pay run</Description><MessageID /><CompanyID>1</CompanyID><CompanyABN>12345678901</CompanyABN><Intermediary>N</Intermediary><TypeCode>P</TypeCode><SubmissionID>1</SubmissionID></STP>";
         }
