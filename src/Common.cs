@@ -92,7 +92,7 @@ namespace alnoNia.SBR2Client
 
             InsertNewNode(XMLdata, Entry, "FilePath", QI.ReceiveDataFolder);
 
-            InsertNewNode(XMLdata, Entry, "Created", DateTime.Now.ToString("hh:mm dd/MM/yyyy"));
+            InsertNewNode(XMLdata, Entry, "Created", DateTime.Now.ToString("HH:mm dd/MM/yyyy"));
             InsertNewNode(XMLdata, Entry, "Processed");
             InsertNewNode(XMLdata, Entry, "Cancelled");
             InsertNewNode(XMLdata, Entry, "TradingName", QI.CompanyTradingName);
@@ -157,7 +157,7 @@ namespace alnoNia.SBR2Client
                 if (EntryY.InnerText == QueueItem.SendDataFolder)
                 {
                     XmlNode tEntry = EntryX.SelectSingleNode("Processed");
-                    tEntry.InnerText = DateTime.Now.ToString("hh:mm dd/MM/yyyy");
+                    tEntry.InnerText = DateTime.Now.ToString("HH:mm dd/MM/yyyy");
 
                     tEntry = EntryX.SelectSingleNode("MessageID");
                     tEntry.InnerText = QueueItem.MessageID;
@@ -224,7 +224,7 @@ namespace alnoNia.SBR2Client
                                 case ErrorTypeEnum.StatusATOPartial:
                                 case ErrorTypeEnum.StatusATOWarning:
                                     tEntry = EntryX.SelectSingleNode("Processed");
-                                    tEntry.InnerText = DateTime.Now.ToString("hh:mm dd/MM/yyyy");
+                                    tEntry.InnerText = DateTime.Now.ToString("HH:mm dd/MM/yyyy");
                                     break;
                                 default:
                                     break;
@@ -232,7 +232,7 @@ namespace alnoNia.SBR2Client
                             break;
                         default:
                                     tEntry = EntryX.SelectSingleNode("Processed");
-                                    tEntry.InnerText = DateTime.Now.ToString("hh:mm dd/MM/yyyy");
+                                    tEntry.InnerText = DateTime.Now.ToString("HH:mm dd/MM/yyyy");
                             break;
                     }
 

@@ -76,6 +76,12 @@ namespace alnoNia.SBR2Client
                         XmlNode EntryX = DocClient.SelectSingleNode("Client/ClientUUID");
                         EntryX.InnerText = ClientID;
                     }
+                    else
+                    {
+                        XmlElement elC = DocClient.CreateElement("ClientUUID");
+                        elC.InnerText = ClientID;
+                        DocClient.SelectSingleNode("Client").AppendChild(elC);
+                    }
 
                 } else {
                     // Create Xml declaration

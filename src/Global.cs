@@ -62,7 +62,7 @@ namespace alnoNia.SBR2Client
         public const string XML_NODE_Delay = "Delay";
         public const string XML_NODE_DEMO = "DemoMode";
 
-        public const string XML_EVENT_FORMAT = "hh:mm dd/MM/yyyy";
+        public const string XML_EVENT_FORMAT = "HH:mm dd/MM/yyyy";
 
         // Channels
         public const string CHANNEL_CODE_OZEDI = "O";

@@ -24,9 +24,9 @@ namespace alnoNia.SBR2Client
                     notifier.Icon = SystemIcons.Error;
                     break;
             }
+            Application.ApplicationExit += (sender, e) => notifier.Visible = false;
             notifier.Visible = true;
             notifier.ShowBalloonTip(3000);
-            notifier.Visible = false;
         }
     }
 }

@@ -75,7 +75,7 @@ namespace alnoNia.SBR2Client
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Cache-Control", "no-cache");
                 request.AddHeader("Content-Type", "application/json");
-                request.AddParameter("undefined", "{\"username\":\"" + SI.OzEDI.Username + "\",\"password\":\"" + SI.OzEDI.Password + "\"}", ParameterType.RequestBody);
+                request.AddParameter("undefined", new RestSharp.Serialization.Json.JsonSerializer().Serialize(new { username = SI.OzEDI.Username, password = SI.OzEDI.Password }), ParameterType.RequestBody);
 
                 IRestResponse<T> response = await client.ExecuteTaskAsync<T>(request);
                 return response;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -84,7 +85,7 @@ namespace SBR2Client.Tests
                 Thread.Sleep(10);
             }
             Application.DoEvents();
-            Assert.True(Form.QueueRun.IsCompleted, "the queue run did not end");
+            Assert.Equal(TaskStatus.RanToCompletion, Form.QueueRun.Status);
             return Form;
         }
 

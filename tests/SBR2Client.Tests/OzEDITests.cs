@@ -1,5 +1,8 @@
 using alnoNia.SBR2Client;
 using SBR2Gateway;
+using System;
+using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace SBR2Client.Tests
@@ -25,6 +28,8 @@ namespace SBR2Client.Tests
             Assert.True(Data.Exists("Receive", "0001", "Response.xml"));
             Assert.True(Data.Exists("Receive", "0001", "Transaction.log"));
             Assert.Contains("1 transaction was processed sucessfully.", DataFolder.Report(Form));
+            Assert.InRange(DateTime.ParseExact(Data.Node("SBR/Outgoing/STP/Processed"), "HH:mm dd/MM/yyyy", null), DateTime.Now.AddMinutes(-5), DateTime.Now);
+            Assert.Contains(Application.OpenForms.Cast<Form>(), Open => Open.GetType().Name == "BalloonWindow");
             Form.Close();
         }
 

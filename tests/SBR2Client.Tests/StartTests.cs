@@ -25,6 +25,13 @@ namespace SBR2Client.Tests
             Config.Load(Data.SBR2, Loaded);
             Assert.Equal("client-2", Loaded.OzEDI.ClientID);
             Assert.Equal("client-2", Form.Session.OzEDI.ClientID);
+
+            File.WriteAllText(Path.Combine(Data.SBR2, "Client.xml"), "<Client><Delay>5</Delay></Client>");
+            ClientID.Text = "client-4";
+            ((Button)Form.Controls.Find("ButtonSave", true)[0]).PerformClick();
+            Config.Load(Data.SBR2, Loaded);
+            Assert.Equal("client-4", Loaded.OzEDI.ClientID);
+            Assert.Equal(5, Loaded.Delay);
             Form.Close();
         }
 
