@@ -10,7 +10,7 @@ namespace alnoNia.SBR2Client
         public static void Load(string SBR2RootPath,Common.SessionInformation Session)
         {
             Session.OzEDI.ClientID = "";
-            Session.Delay = 2;
+            Session.Delay = Common.TRANSACTION_DELAY;
             Session.DemoMode = false;
 
             if (File.Exists(SBR2RootPath + @"\Client.xml"))
@@ -47,14 +47,14 @@ namespace alnoNia.SBR2Client
                     }
                     catch (Exception)
                     {
-                        Session.Delay = 2;
+                        Session.Delay = Common.TRANSACTION_DELAY;
                     }
                 }
 
             }
             if (Session.Delay <=0 )
             {
-                Session.Delay = 2;
+                Session.Delay = Common.TRANSACTION_DELAY;
             }
         }
 
