@@ -49,11 +49,11 @@ namespace alnoNia.SBR2Client
         //Returns the registry value for the given key path, or an empty string when missing
         public static string GetRegKey(string RegKeyPath, string RegKey)
         {
-            string sInputFile = (string)Registry.GetValue(RegKeyPath, RegKey, null);
+            string RegValue = (string)Registry.GetValue(RegKeyPath, RegKey, null);
 
-            if (sInputFile != null)
+            if (RegValue != null)
             {
-                return sInputFile;
+                return RegValue;
             }
             else
             {
