@@ -93,8 +93,8 @@ namespace alnoNia.SBR2Client
                 request.AddParameter("clientId", GetClientIDToUse(SI, QI), ParameterType.RequestBody);
                 switch (QI.TypeCode)
                 {
-                    case "P":
-                    case "R":
+                    case Global.TYPE_CODE_PAYRUN:
+                    case Global.TYPE_CODE_FFR:
                         request.AddParameter("messageType", OZEDI_STP_MESSAGE_SUBMIT);
                         break;
                     default:
